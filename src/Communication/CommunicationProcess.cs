@@ -1,0 +1,6 @@
+namespace Norremex.Communication
+{
+	class CommunicationProcess
+	{
+	}
+}
