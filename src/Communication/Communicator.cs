@@ -202,8 +202,7 @@ namespace Norremex.Communication
 				}
 				catch(PacketFormatException ex) {
 					Log.ToConsole(LogMsgType.Error, "傳送詢問: " + command + " 時，返回PacketFormatException: " + ex.Message);
-					// This path does not discard the buffer, so leftover bytes from a bad frame
-					// can reach the next attempt.
+					this.DiscardBuffer();
 					continue;
 				}
 				catch(TimeoutException ex) {

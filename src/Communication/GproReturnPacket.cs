@@ -86,8 +86,9 @@ namespace Norremex.Communication
 		public override string ToString()
 		{
 			string tStr = "";
-			// This header text is fixed and does not read the header table above.
-			tStr += "0x4D 0x54 0x50 ";
+			foreach(byte b in header) {
+				tStr += string.Format("0x{0:X}", b) + " ";
+			}
 			tStr += string.Format("0x{0:X}", (byte)this.command) + " ";
 			tStr += string.Format("0x{0:X}", this.dataLength) + " ";
 			foreach(byte b in this.data) {

@@ -1,0 +1,11 @@
+using System;
+
+namespace Norremex.Communication
+{
+	class PacketFormatException : Exception
+	{
+		public PacketFormatException(string message) : base(message)
+		{
+		}
+	}
+}
