@@ -5,15 +5,16 @@ using System.Threading;
 
 namespace System.Management
 {
+	/// <summary>
+	/// The watcher looks only for deleted entities, the one event class Communicator asks for.
+	/// </summary>
 	public class WqlEventQuery
 	{
-		public readonly string EventClassName;
 		public readonly TimeSpan WithinInterval;
 		public readonly string Condition;
 
 		public WqlEventQuery(string eventClassName, TimeSpan withinInterval, string condition)
 		{
-			this.EventClassName = eventClassName;
 			this.WithinInterval = withinInterval;
 			this.Condition = condition;
 		}
