@@ -207,6 +207,7 @@ namespace Norremex.Communication
 				}
 				catch(TimeoutException ex) {
 					Log.ToConsole(LogMsgType.Error, "傳送詢問: " + command + " 時，返回TimeoutException: " + ex.Message);
+					this.DiscardBuffer();
 					continue;
 				}
 				catch(Exception ex) {
