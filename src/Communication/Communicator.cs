@@ -87,6 +87,8 @@ namespace Norremex.Communication
 					}
 				}
 			}
+			objCollection.Dispose();
+			objSearcher.Dispose();
 			return serialDevices.ToArray();
 		}
 

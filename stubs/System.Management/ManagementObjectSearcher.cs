@@ -66,7 +66,7 @@ namespace System.Management
 		}
 	}
 
-	public class ManagementObjectCollection : IEnumerable
+	public class ManagementObjectCollection : IEnumerable, IDisposable
 	{
 		readonly List<ManagementObject> objects;
 
@@ -79,15 +79,24 @@ namespace System.Management
 		{
 			return this.objects.GetEnumerator();
 		}
+
+		// The table is read in full by Get, so there is nothing to release.
+		public void Dispose()
+		{
+		}
 	}
 
-	public class ManagementObjectSearcher
+	public class ManagementObjectSearcher : IDisposable
 	{
 		readonly ObjectQuery query;
 
 		public ManagementObjectSearcher(ManagementScope scope, ObjectQuery query)
 		{
 			this.query = query;
+		}
+
+		public void Dispose()
+		{
 		}
 
 		/// <summary>
