@@ -1,6 +1,5 @@
 using System;
 using System.Management;
-using System.Windows;
 using System.IO.Ports;
 using System.Collections.Generic;
 
@@ -97,7 +96,7 @@ namespace Norremex.Communication
 		{
 		}
 
-		SerialPort Comport = new SerialPort();
+		SerialPort Comport;
 		public Communicator(SerialPort Comport, CommunicatorDelegateDefine commDelegateObj, EventArrivedEventHandler DeviceRemoveEvent)
 		{
 			this.Comport = Comport;
