@@ -26,43 +26,43 @@ namespace Norremex
 		private static byte[] Encode(byte[] Data)
 		{
 			byte[] length = BitConverter.GetBytes(Data.Length);
-			byte[] decrypted = new byte[Data.Length + 1];
-			Array.Copy(Data, 0, decrypted, 0, Data.Length);
+			byte[] target = new byte[Data.Length + 1];
+			Array.Copy(Data, 0, target, 0, Data.Length);
 			// Both Encode and Decode append the same trailing byte before hashing, so a file
 			// hashes correctly only when that byte matches.
-			decrypted[decrypted.Length - 1] = Communicator.Checksum;
+			target[target.Length - 1] = Communicator.Checksum;
 
 			SHA1 sha1 = new SHA1CryptoServiceProvider();
-			byte[] hashed = sha1.ComputeHash(decrypted);
+			byte[] hashed = sha1.ComputeHash(target);
 
-			byte[] encrypted = new byte[length.Length + Data.Length + hashed.Length];
-			Array.Copy(length, 0, encrypted, 0, 4);
-			Array.Copy(Data, 0, encrypted, 4, Data.Length);
-			Array.Copy(hashed, 0, encrypted, Data.Length + 4, hashed.Length);
+			byte[] encoded = new byte[length.Length + Data.Length + hashed.Length];
+			Array.Copy(length, 0, encoded, 0, length.Length);
+			Array.Copy(Data, 0, encoded, length.Length, Data.Length);
+			Array.Copy(hashed, 0, encoded, Data.Length + length.Length, hashed.Length);
 
-			return encrypted;
+			return encoded;
 		}
 
-		private static byte[] Decode(byte[] EncryptedData)
+		private static byte[] Decode(byte[] EncodedData)
 		{
 			// Every malformed input gives null rather than an exception, and RecoverDatas maps
 			// null to FileFormatFailed.
-			if(EncryptedData == null || EncryptedData.Length < 4)
+			if(EncodedData == null || EncodedData.Length < 4)
 				return null;
 
-			int Length = BitConverter.ToInt32(EncryptedData, 0);
+			int Length = BitConverter.ToInt32(EncodedData, 0);
 			// This rejects a negative length or one that runs past the buffer before any copy is
 			// made.
-			if(Length < 0 || Length > EncryptedData.Length - 4)
+			if(Length < 0 || Length > EncodedData.Length - 4)
 				return null;
 
 			byte[] raw = new byte[Length];
-			Array.Copy(EncryptedData, 4, raw, 0, Length);
+			Array.Copy(EncodedData, 4, raw, 0, Length);
 
 			// All bytes after the data are taken as the hash, so trailing bytes of any length fail
 			// the length check that follows.
-			byte[] hashed = new byte[EncryptedData.Length - Length - 4];
-			Array.Copy(EncryptedData, raw.Length + 4, hashed, 0, hashed.Length);
+			byte[] hashed = new byte[EncodedData.Length - Length - 4];
+			Array.Copy(EncodedData, raw.Length + 4, hashed, 0, hashed.Length);
 
 			byte[] target = new byte[raw.Length + 1];
 			Array.Copy(raw, 0, target, 0, raw.Length);
@@ -109,9 +109,9 @@ namespace Norremex
 		/// The checks run in a fixed order (format, device, version, type), so the first mismatch
 		/// decides the state that is returned.
 		/// </summary>
-		public static FileRecoveryState RecoverDatas(DataType dataType, byte[] EncryptedData)
+		public static FileRecoveryState RecoverDatas(DataType dataType, byte[] EncodedData)
 		{
-			byte[] Data = Global.Decode(EncryptedData);
+			byte[] Data = Global.Decode(EncodedData);
 			if(Data == null || Data.Length < 4)
 				return FileRecoveryState.FileFormatFailed;
 
